@@ -147,7 +147,7 @@ static class MapMarkers
         if(point==null||point.IconContainer==null)return null;
         Il2CppArrayBase<Image> images=point.IconContainer.GetComponentsInChildren<Image>( true );
         // Scans at most the last 32 images, backwards, so the deepest matching child wins.
-        for(int index=Math.Min(images.Length,32)-1; index>=0; index--)
+        for(int index=images.Length-1; index>=Math.Max(images.Length-32,0); index--)
         {
             Image image=images[index];
             if(image==null||!image.enabled||!image.gameObject.activeSelf||image.color.a<=0f||image.sprite==null

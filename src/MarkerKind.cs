@@ -1,0 +1,3 @@
+namespace ClearMinimap;
+
+enum MarkerKind { Teammate, Deal, Objective, Home, Location }
