@@ -23,11 +23,11 @@ using static Session;
 // Another minimap mod, for the conflict test.
 public sealed class Other : MelonMod {}
 
-public class Jobs
+public class ModTests
 {
     readonly StringWriter log=new();
 
-    public Jobs() => Console.SetOut(log);
+    public ModTests() => Console.SetOut(log);
 
     [Fact]
     public void load_patches_points_in_as_enabled_and_out_as_disabled()
